@@ -1,0 +1,58 @@
+namespace HostScanner.Tests
+{
+    using System.Linq;
+    using System.Net.NetworkInformation;
+    using System.Net.Sockets;
+    using Xunit;
+
+    public class MainForm2Tests
+    {
+        private static MainForm2 ShowForm()
+        {
+            MainForm2 form = new MainForm2();
+            form.Show();
+            return form;
+        }
+
+        [Fact]
+        public void AddressBoxListsNonLoopbackIPv4Addresses()
+        {
+            using (MainForm2 form = ShowForm())
+            {
+                var addresses = NetworkInterface.GetAllNetworkInterfaces()
+                    .Where(n => n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+                    .SelectMany(n => n.GetIPProperties().UnicastAddresses)
+                    .Where(ip => ip.Address.AddressFamily == AddressFamily.InterNetwork)
+                    .Select(ip => ip.Address.ToString())
+                    .ToList();
+
+                Assert.NotEmpty(addresses);
+                Assert.All(addresses, address => Assert.Contains(address, form.addressBox.Text));
+            }
+        }
+
+        [Fact]
+        public void WhoisOnEmptyQueryShowsRefusal()
+        {
+            using (MainForm2 form = ShowForm())
+            {
+                form.queryBox.Text = "";
+                form.whoisButton.PerformClick();
+
+                Assert.Equal(new System.ArgumentException().Message, form.resultBox.Text);
+            }
+        }
+
+        [Fact]
+        public void RegistryOutOfReachShowsItsOwnErrorText()
+        {
+            using (MainForm2 form = ShowForm())
+            {
+                form.queryBox.Text = "192.0.2.1";
+                form.registryButton.PerformClick();
+
+                Assert.Contains("Could not resolve host", form.resultBox.Text);
+            }
+        }
+    }
+}
