@@ -3,6 +3,7 @@ namespace HostScanner.Tests
     using System.Linq;
     using System.Net.NetworkInformation;
     using System.Net.Sockets;
+    using System.Threading;
     using Xunit;
 
     public class MainForm2Tests
@@ -52,6 +53,25 @@ namespace HostScanner.Tests
                 form.registryButton.PerformClick();
 
                 Assert.Contains("Could not resolve host", form.resultBox.Text);
+            }
+        }
+
+        [Fact]
+        public void ReferralsShowsTheRecordFromTheNamedServer()
+        {
+            TcpListener listener = WhoisServer.Program.Listen();
+            new Thread(() => WhoisServer.Program.Serve(listener)) { IsBackground = true }.Start();
+
+            using (MainForm2 form = ShowForm())
+            {
+                form.serverBox.Text = "127.0.0.1";
+                form.queryBox.Text = "hostscanner.test";
+                form.referralsButton.PerformClick();
+
+                Assert.Contains("domain:     hostscanner.test", form.resultBox.Text);
+                Assert.Contains("registrar:  Stand-in Registrar", form.resultBox.Text);
+                Assert.Contains("status:     active", form.resultBox.Text);
+                Assert.Contains("created:    2026-01-01", form.resultBox.Text);
             }
         }
     }
