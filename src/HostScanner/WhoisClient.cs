@@ -1,6 +1,7 @@
 namespace HostScanner
 {
     using System;
+    using System.Collections.Generic;
     using System.IO;
     using System.Net.Sockets;
     using System.Text;
@@ -21,7 +22,7 @@ namespace HostScanner
                 throw new System.ArgumentNullException();
             }
             int num = query.LastIndexOf(StringDecoder.Decode("/"));
-            if ((num < 0) || (num == query.Length))
+            if ((num < 0) || (num == query.Length - 1))
             {
                 throw new System.ArgumentException();
             }
@@ -69,8 +70,10 @@ namespace HostScanner
             return sb.ToString();
         }
 
-        public string QueryWhoisFollowingReferrals(string server, string query, int port, bool useAlternateReferral)
+        public string QueryWhoisFollowingReferrals(string server, string query, int port, bool useAlternateReferral, ISet<string> askedServers = null)
         {
+            askedServers = askedServers ?? new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            askedServers.Add(server);
             StringBuilder sb = new StringBuilder();
             TcpClient tcpClient = new TcpClient();
             tcpClient.ReceiveTimeout = 5000;
@@ -78,7 +81,7 @@ namespace HostScanner
 
             try
             {
-                tcpClient = new TcpClient(server, 43);
+                tcpClient = new TcpClient(server, port);
                 NetworkStream netStream = tcpClient.GetStream();
                 if (netStream.CanTimeout)
                 {
@@ -138,10 +141,10 @@ namespace HostScanner
 
                 if ((start >= 0) && (end > start))
                 {
-                    host = sb.ToString().Substring(start + reg1.Length, end - (start + reg2.Length)).Replace(StringDecoder.Decode(" Ɛȹ̵Ѳ"), StringDecoder.Decode(" Ɛȩ̿Ѳ")).Trim();
+                    host = sb.ToString().Substring(start + reg1.Length, end - (start + reg1.Length)).Replace(StringDecoder.Decode(" Ɛȹ̵Ѳ"), StringDecoder.Decode(" Ɛȩ̿Ѳ")).Trim();
                 }
 
-                if (host != StringDecoder.Decode(""))
+                if (host != StringDecoder.Decode("") && !askedServers.Contains(host.Split(':')[0]))
                 {
                     string[] chost;
                     chost = host.Split(':');
@@ -149,10 +152,10 @@ namespace HostScanner
                     switch (chost.Length)
                     {
                         case 1:
-                            sb.Append(StringDecoder.Decode("\tĉȏ̋") + QueryWhoisFollowingReferrals(host, query, 43, useAlternateReferral));
+                            sb.Append(StringDecoder.Decode("\tĉȏ̋") + QueryWhoisFollowingReferrals(host, query, 43, useAlternateReferral, askedServers));
                             break;
                         default:
-                            sb.Append(StringDecoder.Decode("\tĉȏ̋") + QueryWhoisFollowingReferrals(chost[0], query, Convert.ToInt16(chost[1]), useAlternateReferral));
+                            sb.Append(StringDecoder.Decode("\tĉȏ̋") + QueryWhoisFollowingReferrals(chost[0], query, Convert.ToInt16(chost[1]), useAlternateReferral, askedServers));
                             break;
                     }
                 }

@@ -1,6 +1,7 @@
 namespace HostScanner.Tests
 {
     using System.Linq;
+    using System.Net;
     using System.Net.NetworkInformation;
     using System.Net.Sockets;
     using System.Threading;
@@ -59,6 +60,11 @@ namespace HostScanner.Tests
         [Fact]
         public void ReferralsShowsTheRecordFromTheNamedServer()
         {
+            TcpListener otherPort = new TcpListener(IPAddress.Loopback, 0);
+            otherPort.Start();
+            new Thread(() => WhoisServer.Program.Serve(otherPort)) { IsBackground = true }.Start();
+            Assert.Contains("domain:     hostscanner.test", new WhoisClient().QueryWhoisFollowingReferrals("127.0.0.1", "hostscanner.test", ((IPEndPoint)otherPort.LocalEndpoint).Port, false));
+
             TcpListener listener = WhoisServer.Program.Listen();
             new Thread(() => WhoisServer.Program.Serve(listener)) { IsBackground = true }.Start();
 
