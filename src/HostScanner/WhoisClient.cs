@@ -16,24 +16,23 @@ namespace HostScanner
 
         public string QueryWhois(string query)
         {
-            string str = query;
-            if (str == null)
+            if (query == null)
             {
                 throw new System.ArgumentNullException();
             }
-            int num = query.LastIndexOf(StringDecoder.Decode("/"));
-            if ((num < 0) || (num == query.Length - 1))
+            int separatorIndex = query.LastIndexOf(StringDecoder.Decode("/"));
+            if ((separatorIndex < 0) || (separatorIndex == query.Length - 1))
             {
                 throw new System.ArgumentException();
             }
-            string hostname = query.Substring(num + 1);
+            string topLevelDomain = query.Substring(separatorIndex + 1);
             StringBuilder sb = new StringBuilder();
             TcpClient tcpClient = new TcpClient();
             tcpClient.ReceiveTimeout = 5000;
             tcpClient.SendTimeout = 5000;
             try
             {
-                tcpClient = new TcpClient(hostname + StringDecoder.Decode(".whois.Ź̇"), 43);
+                tcpClient = new TcpClient(topLevelDomain + StringDecoder.Decode(".whois.Ź̇"), 43);
                 NetworkStream netStream = tcpClient.GetStream();
                 if (netStream.CanTimeout)
                 {
